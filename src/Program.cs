@@ -8,9 +8,60 @@ using System.Security.Principal;
 using Ionic.Zip;
 using Microsoft.VisualBasic;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace CrystalLauncherInstaller
 {
+    static class Program
+    {
+        internal static LangMan Lang = new LangMan();
+
+        internal static string _SetupConfigDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".crystalLauncher");
+
+        public static string GetSetupConfigDir()
+        {
+            Directory.CreateDirectory(_SetupConfigDir);
+            return _SetupConfigDir;
+        }
+
+        [STAThread]
+        static void Main()
+        {
+            if (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "pl")
+            {
+                Lang.LoadPolish();
+            }
+            else
+            {
+                Lang.LoadEnglish();
+            }
+
+            Application.EnableVisualStyles();
+            while (true)
+            {
+                try
+                {
+                    File.AppendAllText(Path.Combine(GetSetupConfigDir(), "launchlog.txt"), "");
+                    break;
+                }
+                catch (Exception e)
+                {
+                    MessageBox.Show(String.Format(Lang.notacces, _SetupConfigDir, e.Message, e.StackTrace), Lang.info);
+                    using (FolderBrowserDialog dialog = new FolderBrowserDialog())
+                    {
+                        if (dialog.ShowDialog() != DialogResult.OK)
+                        {
+                            return;
+                        }
+                        _SetupConfigDir = dialog.SelectedPath;
+                    }
+                }
+            }
+
+            Application.Run(new InstallerForm());
+        }
+    }
+
     public class LogWritter : TextWriter
     {
         public override Encoding Encoding

@@ -45,6 +45,19 @@ namespace CrystalLauncherInstaller
                 }
 
                 Runtime runtime = model.CurrentRuntime();
+                if (!Program.InstallRuntime(runtime, SetStatus))
+                {
+                    Fail(Program.Lang.dl_unabledlruntime);
+                    return;
+                }
+                if (!Program.UpdateLauncher(model.Executable, SetStatus))
+                {
+                    Fail(Program.Lang.dl_unabledlallf);
+                    return;
+                }
+
+                Program.StartLauncher(runtime, model.Executable);
+                Invoke((Action)Close);
             }
             catch (Exception e)
             {

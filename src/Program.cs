@@ -9,6 +9,8 @@ using Ionic.Zip;
 using Microsoft.VisualBasic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Net;
+using System.Security.Cryptography;
 
 namespace CrystalLauncherInstaller
 {
@@ -59,6 +61,92 @@ namespace CrystalLauncherInstaller
             }
 
             Application.Run(new InstallerForm());
+        }
+
+        public static bool InstallRuntime(Runtime runtime, Action<string> status)
+        {
+            SingleFile file = runtime.GetDownloadForMyArch();
+            string archive = Path.Combine(GetSetupConfigDir(), file.File);
+            string runtimeDir = Path.Combine(GetSetupConfigDir(), "runtime", runtime.Name);
+            if (Md5Equals(archive, file.Md5) && Directory.Exists(runtimeDir))
+            {
+                return true;
+            }
+
+            status(Lang.dl_dlruntime);
+            if (!DownloadChecked(() => runtime.GetDownloadUrl(file.File), archive, file.Md5, status))
+            {
+                return false;
+            }
+
+            status(Lang.dl_extractruntime);
+            using (ZipFile zip = ZipFile.Read(archive))
+            {
+                zip.ExtractAll(runtimeDir, ExtractExistingFileAction.OverwriteSilently);
+            }
+            return true;
+        }
+
+        public static bool UpdateLauncher(Executable executable, Action<string> status)
+        {
+            string path = GetLauncherPath(executable);
+            if (Md5Equals(path, executable.Md5))
+            {
+                return true;
+            }
+
+            status(String.Format(Lang.dl_file, Path.GetFileName(path)));
+            return DownloadChecked(() => executable.DownloadUrl, path, executable.Md5, status);
+        }
+
+        public static Process StartLauncher(Runtime runtime, Executable executable)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(GetSetupConfigDir(), "runtime", runtime.Name, "bin", "javaw.exe"), "-jar \"" + GetLauncherPath(executable) + "\"");
+            info.WorkingDirectory = GetSetupConfigDir();
+            info.UseShellExecute = false;
+            return Process.Start(info);
+        }
+
+        private static string GetLauncherPath(Executable executable)
+        {
+            return Path.Combine(GetSetupConfigDir(), Path.GetFileName(new Uri(executable.DownloadUrl).LocalPath));
+        }
+
+        private static bool DownloadChecked(Func<string> url, string path, string md5, Action<string> status)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                try
+                {
+                    using (WebClient wc = new WebClient())
+                    {
+                        wc.DownloadFile(url(), path);
+                    }
+                    if (Md5Equals(path, md5))
+                    {
+                        return true;
+                    }
+                    status(String.Format(Lang.dl_damagedfile, Path.GetFileName(path)));
+                }
+                catch (Exception e)
+                {
+                    LogWritter.Instance.WriteLine(e.ToString());
+                }
+            }
+            return false;
+        }
+
+        private static bool Md5Equals(string path, string md5)
+        {
+            if (!File.Exists(path))
+            {
+                return false;
+            }
+            using (MD5 hash = MD5.Create())
+            using (FileStream stream = File.OpenRead(path))
+            {
+                return BitConverter.ToString(hash.ComputeHash(stream)).Replace("-", "").Equals(md5, StringComparison.OrdinalIgnoreCase);
+            }
         }
     }
 

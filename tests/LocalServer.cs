@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace CrystalLauncherInstaller.Tests
 {
-    // Serves Files on 127.0.0.1 and counts the requests for each path.
+    // Serves Files on 127.0.0.1 and counts the requests for each of them.
     class LocalServer : IDisposable
     {
         public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
@@ -25,29 +25,27 @@ namespace CrystalLauncherInstaller.Tests
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        public int RequestsFor(string path)
-        {
-            lock (Requests) return Requests.ContainsKey(path) ? Requests[path] : 0;
-        }
-
         private void Serve()
         {
-            while (listener.IsListening)
+            try
             {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                string path = context.Request.Url.AbsolutePath.TrimStart('/');
-                lock (Requests) Requests[path] = RequestsFor(path) + 1;
-                byte[] body;
-                if (Files.TryGetValue(path, out body))
+                while (true)
                 {
-                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    HttpListenerContext context = listener.GetContext();
+                    string name = context.Request.Url.AbsolutePath.TrimStart('/');
+                    int count;
+                    Requests.TryGetValue(name, out count);
+                    Requests[name] = count + 1;
+                    context.Response.StatusCode = Files.ContainsKey(name) ? 200 : 404;
+                    if (Files.ContainsKey(name))
+                    {
+                        context.Response.OutputStream.Write(Files[name], 0, Files[name].Length);
+                    }
+                    context.Response.Close();
                 }
-                else
-                {
-                    context.Response.StatusCode = 404;
-                }
-                context.Response.Close();
+            }
+            catch (Exception)
+            {
             }
         }
 

@@ -31,7 +31,8 @@ runtime = '''
         <file><arch>32</arch><file>runtime.zip</file><md5>%s</md5></file>
       </download>
     </runtime>'''
-runtimes = ''.join(runtime % (name, version, default, mirror, md5('runtime.zip'), md5('runtime.zip'))
+archive_md5 = md5('runtime.zip')
+runtimes = ''.join(runtime % (name, version, default, mirror, archive_md5, archive_md5)
                    for name, version, default in (('stable', '1.8.0_202', 'true'), ('beta', '17.0.2', 'false')))
 with open(os.path.join(root, 'runtimes.xml'), 'w') as f:
     f.write('''<?xml version="1.0" encoding="UTF-8"?>

@@ -6,7 +6,7 @@ namespace CrystalLauncherInstaller
     {
         public static string RUNTIME_URL
         {
-            get { return Environment.GetEnvironmentVariable("CRYSTAL_RUNTIME_URL") ?? "http://download.crystal-launcher.example/winWrapper/runtimes.xml"; }
+            get { return Environment.GetEnvironmentVariable("CRYSTAL_RUNTIME_URL") ?? "https://download.crystal-launcher.example/winWrapper/runtimes.xml"; }
         }
     }
 }

@@ -28,7 +28,7 @@ namespace CrystalLauncherInstaller
             Shown += (sender, e) => new Thread(Work) { IsBackground = true }.Start();
         }
 
-        private void Work()
+        internal void Work()
         {
             try
             {
@@ -62,7 +62,10 @@ namespace CrystalLauncherInstaller
             catch (Exception e)
             {
                 LogWritter.Instance.WriteLine(e.ToString());
-                Fail(Program.Lang.dl_exception);
+                if (IsHandleCreated)
+                {
+                    Fail(Program.Lang.dl_exception);
+                }
             }
         }
 

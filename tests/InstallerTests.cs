@@ -128,6 +128,14 @@ namespace CrystalLauncherInstaller.Tests
         }
 
         [Fact]
+        public void WorkEndsQuietlyWhenTheWindowIsClosedFirst()
+        {
+            InstallerForm form = new InstallerForm();
+            form.Dispose();
+            form.Work();
+        }
+
+        [Fact]
         public void StartLauncherRunsJavawOnTheLauncherFileInTheSetupFolder()
         {
             string javaw = Path.Combine(dir, "runtime", "stable", "bin", "javaw.exe");

@@ -59,9 +59,9 @@ namespace CrystalLauncherInstaller
             throw new Exception("Not found valid variant!");
         }
 
-        public string GetDownloadUrl(String v)
+        public string GetDownloadUrl(String fileName)
         {
-            var url = RandomMirror().Replace("#filename#", v);
+            var url = RandomMirror().Replace("#filename#", fileName);
             LogWritter.Instance.WriteLine(url);
             return url;
         }
